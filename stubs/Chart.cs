@@ -67,9 +67,10 @@ namespace CHARTLib
         /// </summary>
         void Fire(Cell c, bool call)
         {
+            if (Sink == null) return;
             string id = c.Id;
-            if (Sink != null && call) Sink.Call(ref id, c.Type);
-            else if (Sink != null) Sink.SelectItemChanged(ref id, c.Type);
+            if (call) Sink.Call(ref id, c.Type);
+            else Sink.SelectItemChanged(ref id, c.Type);
             c.Id = id;
         }
 

@@ -185,8 +185,8 @@ static class Tests
             Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Text == "Properties");
             if (dialog == null) return;
             timer.Dispose();
-            change((T)dialog.Controls.OfType<PropertyGrid>().Single().SelectedObject);
-            ((Button)(ok ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
+            try { change((T)dialog.Controls.OfType<PropertyGrid>().Single().SelectedObject); }
+            finally { ((Button)(ok ? dialog.AcceptButton : dialog.CancelButton)).PerformClick(); }
         };
         timer.Start();
     }
