@@ -282,8 +282,9 @@ namespace CHARTLib
 
         public void SetBackGroundProperty()
         {
+            if (!Editable) return;
             Background b = new Background { Color = back };
-            if (!Editable || !Edit(b)) return;
+            if (!Edit(b)) return;
             back = b.Color;
             Changed();
         }

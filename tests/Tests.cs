@@ -100,7 +100,7 @@ static class Tests
     {
         ax.NewCell(enumElementType.Step);
         ax.NewCell(enumElementType.Step);
-        Rectangle first = chart.Cells[0].Bounds, selected = chart.Cells[1].Bounds;
+        Rectangle selected = chart.Cells[1].Bounds;
         chart.Cells[0].Bounds.Height = 70;
         ax.SetElementAlign(enumElementAlignType.Bottom);
         ax.SetElementAlign(enumElementAlignType.Left);
