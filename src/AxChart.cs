@@ -149,8 +149,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("NewCell", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool ret =  ocx.NewCell(nType);
-            return ret;
+            return ocx.NewCell(nType);
         }
         /// <summary>
         /// vVariant is passed by reference so the control can write the saved data into it. The
@@ -162,8 +161,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("Save", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool ret =  ocx.Save(ref vVariant, nType);
-            return ret;
+            return ocx.Save(ref vVariant, nType);
         }
         /// <summary>
         /// Unlike Save, vVariant is passed by value here, so the control only reads it.
@@ -174,8 +172,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("Load", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool ret =  ocx.Load(vVariant, nType);
-            return ret;
+            return ocx.Load(vVariant, nType);
         }
         public virtual void ClearAll()
         {
@@ -195,8 +192,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("SetCellEnabled", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool ret =  ocx.SetCellEnabled(ref vVariant, enabled);
-            return ret;
+            return ocx.SetCellEnabled(ref vVariant, enabled);
         }
 
         /// <summary>
@@ -208,8 +204,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("AddMouldToFlow", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool ret =  ocx.AddMouldToFlow(nMouldGUID, vMouldCode, vVariant);
-            return ret;
+            return ocx.AddMouldToFlow(nMouldGUID, vMouldCode, vVariant);
         }
 
         public virtual bool AddMouldOnLoadFlow(int nMouldGUID, object vVariant)
@@ -218,8 +213,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("AddMouldOnLoadFlow", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool ret =  ocx.AddMouldOnLoadFlow(nMouldGUID, vVariant);
-            return ret;
+            return ocx.AddMouldOnLoadFlow(nMouldGUID, vVariant);
         }
 
         public virtual void SetElementAlign(CHARTLib.enumElementAlignType nType)
@@ -248,8 +242,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("bNeedSave", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool ret =  ocx.bNeedSave();
-            return ret;
+            return ocx.bNeedSave();
         }
         public virtual void SetBackGroundProperty()
         {
@@ -295,8 +288,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("ExportToPicture", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            bool ret =  ocx.ExportToPicture(sFileName);
-            return ret;
+            return ocx.ExportToPicture(sFileName);
         }
 
         /// <summary>
