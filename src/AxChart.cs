@@ -222,7 +222,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("SetElementAlign", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-                ocx.SetElementAlign(nType);
+            ocx.SetElementAlign(nType);
         }
         public virtual void SetElementWHAlign(CHARTLib.enumElementWHAlignType nType)
         {
@@ -250,7 +250,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("SetBackGroundProperty", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-                ocx.SetBackGroundProperty();
+            ocx.SetBackGroundProperty();
         }
         public virtual void SetElemenuProperty()
         {
@@ -266,7 +266,7 @@ namespace AxCHARTLib
             {
                 throw new AxHost.InvalidActiveXStateException("Enable", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-                ocx.Enable(enabled);
+            ocx.Enable(enabled);
         }
         /// <summary>
         /// By reference, so any value the control writes back into bstrValue reaches the caller.
