@@ -43,7 +43,6 @@ namespace CHARTLib
         List<string[]> moulds = new List<string[]>();
         Cell selected;
         Color back = Color.White;
-        string connection;
         bool changed, loaded, enabled = true;
 
         public enumRunningMode Mode { get; set; }
@@ -53,7 +52,8 @@ namespace CHARTLib
 
         Cell Find(object id)
         {
-            return Cells.Find(c => c.Id == Convert.ToString(id));
+            string text = Convert.ToString(id);
+            return Cells.Find(c => c.Id == text);
         }
 
         void Changed()
@@ -214,7 +214,7 @@ namespace CHARTLib
 
         public void SetConnectionString(ref string bstrValue)
         {
-            bstrValue = connection = new DbConnectionStringBuilder { ConnectionString = bstrValue }.ConnectionString;
+            bstrValue = new DbConnectionStringBuilder { ConnectionString = bstrValue }.ConnectionString;
         }
 
         void Draw(Graphics g)
